@@ -6,7 +6,7 @@ namespace TVScout
 		/// Application entry type; startup and resources come from its XAML, which declares no
 		/// members here.
 		/// </summary>
-		public class App : System.Windows.Application
+		public partial class App : System.Windows.Application
 		{
 		}
 }
