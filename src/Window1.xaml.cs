@@ -106,18 +106,18 @@ namespace TVScout
 			Series s = fetchSeries(seriesName, folder);
 			if(s == null)
 			{
-				Log("Cancelled");
+				MetadataCompleted("Cancelled");
 				return;
 			}
 			Log("MetaData Retrieved");
 			UpdateHeader("Processing " + s.name);
 
-			// The poster is downloaded unless folder.jpg exists and force update is on, so with
-			// force update off an existing poster is overwritten.
-			if (s.posterUrl != "" && getSeriesPosters && !(File.Exists(folder + @"\folder.jpg") && forceUpdate))
+			// The poster is downloaded when folder.jpg is missing or force update is on.
+			if (s.posterUrl != "" && getSeriesPosters && (forceUpdate || !File.Exists(folder + @"\folder.jpg")))
 			{
 				s.FetchPoster();
-				s.poster.Save(folder + @"\folder.jpg");
+				if (s.poster != null)
+					s.poster.Save(folder + @"\folder.jpg");
 			}
 			if (forceUpdate || !File.Exists(folder + @"\series.xml"))
 			{
@@ -131,20 +131,19 @@ namespace TVScout
 				DirectoryInfo di = new DirectoryInfo(folder);
 				foreach (FileInfo f in di.GetFiles())
 				{
-					// Accepts "1x02", "S01E02" or a three-digit "102". In the first form, group 1
-					// repeats, so its captures hold each season digit separately.
-					Match m = Regex.Match(f.Name, @"([0-9]){1,2}x[0-9]{1,2}|S([0-9]){1,2}E[0-9]{1,2}|([0-9]{1})[0-9]{2}", RegexOptions.IgnoreCase);
+					// Accepts "1x02", "S01E02" or a three-digit "102"; groups 1 and 2 hold the whole
+					// season number of the first two forms.
+					Match m = Regex.Match(f.Name, @"([0-9]{1,2})x[0-9]{1,2}|S([0-9]{1,2})E[0-9]{1,2}|([0-9]{1})[0-9]{2}", RegexOptions.IgnoreCase);
 					if (m.Success)
 					{
 						string season; //season subfolder must be named "Season x" for the detection to work
-						// Reads capture 0 of group 2, so for "S12E03" only the first digit, "1",
-						// becomes the season.
+						// Parsed to drop leading zeros, so "S01E02" goes into "Season 1".
 						if (String.Compare(m.Value.Substring(0, 1), "s", true) == 0) // value starting with "S"
-							season = m.Groups[2].Captures[0].Value; // for S00E00 episode naming format
+							season = int.Parse(m.Groups[2].Value).ToString(); // for S00E00 episode naming format
 						else if (m.Value.Length == 3) // single-digit season ("123")
 							season = Convert.ToString(m.Value[0]);
-						else // double-digit season
-							season = m.Groups[1].Captures[1].Value;
+						else // "1x02" or "12x03" format
+							season = int.Parse(m.Groups[1].Value).ToString();
 						string folderPath = folder + @"\Season " + season + @"\";
 						if (!Directory.Exists(folderPath))
 							Directory.CreateDirectory(folderPath);
@@ -175,7 +174,7 @@ namespace TVScout
 				Season season = s.Seasons[int.Parse(seasonNr)];
 				if (season != null)
 				{
-					if (season.posterUrl != "" && getSeasonPosters && !(File.Exists(folder + @"\Season " + seasonNr + @"\folder.jpg") && forceUpdate))
+					if (season.posterUrl != "" && getSeasonPosters && (forceUpdate || !File.Exists(folder + @"\Season " + seasonNr + @"\folder.jpg")))
 					{
 						Log("Fetching Season Poster");
 						UpdateHeader("Processing " + s.name + ", Season " + seasonNr + ", fetching poster");
@@ -271,7 +270,7 @@ namespace TVScout
 									}
 
 									Log("Fetching Episode Poster");
-									if (episode.posterUrl != "" && getEpisodePosters && !(File.Exists(metadataFolder + @"\" + episode.posterName) && forceUpdate))
+									if (episode.posterUrl != "" && getEpisodePosters && (forceUpdate || !File.Exists(metadataFolder + @"\" + episode.posterName)))
 									{
 										episode.FetchPoster();
 										episode.poster.Save(metadataFolder + @"\" + episode.posterName);
@@ -460,7 +459,7 @@ namespace TVScout
 			Settings.Default.fileformat = txtRenameFormat.Text;
             Settings.Default.forceUpdate = chkForceUpdate.IsChecked.Value;
 			Settings.Default.renameFiles = chkRename.IsChecked.Value;
-			Settings.Default.getSeasonPosters = chkSeriesPosters.IsChecked.Value;
+			Settings.Default.getSeriesPosters = chkSeriesPosters.IsChecked.Value;
 			Settings.Default.getSeasonPosters = chkSeasonPosters.IsChecked.Value;
 			Settings.Default.getEpisodePosters = chkEpPosters.IsChecked.Value;
 			Settings.Default.moveFiles = chkMove.IsChecked.Value;
