@@ -325,6 +325,16 @@ namespace TVScout
 					LoadXml(doc, indexPath);
 					root = doc.DocumentElement;
 					searchList = root.SelectNodes("/Data/Series");
+					//Nothing found, ask the user for another name; it becomes the series' name
+					while (searchList.Count == 0)
+					{
+						SearchSeries searchWindow = new SearchSeries(SeriesName);
+						if (!(bool)searchWindow.ShowDialog())
+							return null;
+						SeriesName = searchWindow.seriesName;
+						LoadXml(doc, urlSeriesID + Uri.EscapeDataString(SeriesName));
+						searchList = doc.SelectNodes("/Data/Series");
+					}
 					//Ask the user to approve what series to fetch
 					SelectSeries selectWindow = new SelectSeries(searchList);
 					// The dialog opens on this worker thread, which is why the thread is started
