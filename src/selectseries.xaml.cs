@@ -39,9 +39,8 @@ namespace TVScout
 
         private void lstSeries_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Enables Select once any row is chosen; nothing disables it again.
-            if(lstSeries.SelectedIndex > -1)
-            btnSelect.IsEnabled = true;
+            // Enables Select only while a row is chosen; ctrl-click can clear the selection.
+            btnSelect.IsEnabled = lstSeries.SelectedIndex > -1;
         }
     }
 }
