@@ -26,8 +26,13 @@ namespace TVScout
             try
             {
                 WebRequest req = WebRequest.Create(posterUrl);
-                WebResponse resp = req.GetResponse();
-                poster = Image.FromStream(resp.GetResponseStream());
+                //The response is closed to free its connection; the image keeps a copy of the stream
+                using (WebResponse resp = req.GetResponse())
+                {
+                    MemoryStream buffer = new MemoryStream();
+                    resp.GetResponseStream().CopyTo(buffer);
+                    poster = Image.FromStream(buffer);
+                }
             }
             catch (Exception) { }
         }
