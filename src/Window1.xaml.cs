@@ -147,9 +147,16 @@ namespace TVScout
 						string folderPath = folder + @"\Season " + season + @"\";
 						if (!Directory.Exists(folderPath))
 							Directory.CreateDirectory(folderPath);
-						// Throws if the target already holds a file of that name; the exception
-						// reaches fetchSeries' caller uncaught here.
-						File.Move(f.FullName, folderPath + f.Name);
+						// Fails if the target already holds a file of that name; the file stays and
+						// the error is logged.
+						try
+						{
+							File.Move(f.FullName, folderPath + f.Name);
+						}
+						catch (IOException ex)
+						{
+							Log("Error! :" + ex.Message);
+						}
 					}
 				}
 			}
