@@ -160,7 +160,7 @@ namespace TVScout
 					}
 				}
 			}
-			List<string> SeasonNumberString = new List<string>();
+			List<string> seasonNumbers = new List<string>();
 			DirectoryInfo tvFolder = new DirectoryInfo(folder);
 			foreach (DirectoryInfo d in tvFolder.GetDirectories())
 			{
@@ -169,10 +169,10 @@ namespace TVScout
 				MatchCollection mc = reg.Matches(d.Name);
 				if (mc.Count > 0)
 				{
-					SeasonNumberString.Add(mc[0].Groups[1].Captures[0].Value);
+					seasonNumbers.Add(mc[0].Groups[1].Captures[0].Value);
 				}
 			}
-			foreach (string seasonNr in SeasonNumberString)
+			foreach (string seasonNr in seasonNumbers)
 			{
 				Log("Found Season " + seasonNr);
 				UpdateHeader("Processing " + s.name + ", Season " + seasonNr);
@@ -218,7 +218,7 @@ namespace TVScout
 									Episode episode = season.Episodes[episodeNumber];
 									string metadataFolder = f.DirectoryName + @"\metadata";
 
-									string nameF = "";
+									string baseName = "";
 									if (renameFiles)
 									{
 										// Strips HTML-like tags and slashes from the title so it
@@ -230,34 +230,34 @@ namespace TVScout
 										// Placeholders: {0} series name, {1} two-digit season, {2}
 										// title, {3} two-digit episode. "{0} S{1}E{3}" gives "Show
 										// S01E05". A stray brace throws FormatException.
-										nameF = string.Format(renameFormat, s.name, season.id.ToString().PadLeft(2,'0'), episode.name, episodeNumber.ToString().PadLeft(2, '0'));
+										baseName = string.Format(renameFormat, s.name, season.id.ToString().PadLeft(2,'0'), episode.name, episodeNumber.ToString().PadLeft(2, '0'));
 										// Removes "?" and ":", which Windows does not allow in
 										// file names.
-										nameF = nameF.Replace("?", "").Replace(":", "");
+										baseName = baseName.Replace("?", "").Replace(":", "");
 									}
 									else
 									{
 										// Replace removes every occurrence of the extension text,
 										// not just the final one.
-										nameF = f.Name.Replace(f.Extension, string.Empty);
+										baseName = f.Name.Replace(f.Extension, string.Empty);
 									}
 
 									UpdateHeader("Processing " + s.name + ", Season " + seasonNr + ", Episode " + episodeNumber);
 									Log("Found Episode \"" + episodeNumber + " - " + episode.name + "\"");
 									if (renameFiles)
 									{
-										File.Move(f.FullName, f.DirectoryName + @"\" + nameF + f.Extension);
+										File.Move(f.FullName, f.DirectoryName + @"\" + baseName + f.Extension);
 
 										// Subtitles with the same base name follow the renamed
 										// video so players still pair them.
 										if (File.Exists(f.FullName.Replace(f.Extension, string.Empty) + ".srt"))
-											File.Move(f.FullName.Replace(f.Extension, string.Empty) + ".srt", f.DirectoryName + @"\" + nameF + ".srt");
+											File.Move(f.FullName.Replace(f.Extension, string.Empty) + ".srt", f.DirectoryName + @"\" + baseName + ".srt");
 
 										if (File.Exists(f.FullName.Replace(f.Extension, string.Empty) + ".idx"))
-											File.Move(f.FullName.Replace(f.Extension, string.Empty) + ".idx", f.DirectoryName + @"\" + nameF + ".idx");
+											File.Move(f.FullName.Replace(f.Extension, string.Empty) + ".idx", f.DirectoryName + @"\" + baseName + ".idx");
 
 										if (File.Exists(f.FullName.Replace(f.Extension, string.Empty) + ".sub"))
-											File.Move(f.FullName.Replace(f.Extension, string.Empty) + ".sub", f.DirectoryName + @"\" + nameF + ".sub");
+											File.Move(f.FullName.Replace(f.Extension, string.Empty) + ".sub", f.DirectoryName + @"\" + baseName + ".sub");
 									}
 									// Episode XML and posters live in a hidden "metadata" folder
 									// beside the videos, named after the video file.
@@ -269,9 +269,9 @@ namespace TVScout
 										if ((dif.Attributes & FileAttributes.Hidden) != FileAttributes.Hidden) //check if folder isn't hidden already
 											dif.Attributes = dif.Attributes | FileAttributes.Hidden;
 									}
-									if (forceUpdate || !File.Exists(metadataFolder + @"\" + nameF + @".xml"))
+									if (forceUpdate || !File.Exists(metadataFolder + @"\" + baseName + @".xml"))
 									{
-										StreamWriter sw = new StreamWriter(metadataFolder + @"\" + nameF + @".xml");
+										StreamWriter sw = new StreamWriter(metadataFolder + @"\" + baseName + @".xml");
 										sw.Write(episode.xml);
 										sw.Close();
 									}
